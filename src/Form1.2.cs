@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Sunny.UI;
-using NetWorkHelper;
 using EasyModbus;
 using Newtonsoft.Json;
 using System.Net.Sockets;
@@ -41,6 +40,107 @@ namespace SLC1_N
             UploadProductionData(m_production.GetTotal(), m_production.GetOK(), m_production.GetNG(), m_production.GetOKRate());
 
         }
+        #endregion
+
+        #region CH1
+
+        private void lb_CH1Code_TextChanged(object sender, EventArgs e)
+        {
+            if (!lb_CH1Code.Text.IsNullOrEmpty())
+            {
+                bool codenum = lb_CH1Code.Text.Length.ToString() == tb_CH1codeLeng.Text.Trim();
+                bool lianxu = ((lb_CH1Code.Text != lb_CH2Code.Text) && (lb_CH1Code.Text != lb_CH3Code.Text) && (lb_CH1Code.Text != lb_CH4Code.Text));
+                if (codenum & lianxu)
+                {
+                    Console.WriteLine("CH1Code_TextChanged()");
+
+                    if (MESswitch)
+                    {
+                        Task.Run(() =>
+                        {
+                            var rt1 = ruzhan(3, lb_CH1Code.Text);
+                            if (rt1.result)
+                            {
+                                SetLabelText(lb_CH1MES_INstatus, "PASS", Color.Green);
+                                if (HCPLC_client.Connected)
+                                {
+                                    lock (plcLock)
+                                    {
+                                        try
+                                        {
+                                            HCPLC_client.WriteSingleRegister(10, 10);
+                                            selnoviaLog.Instance.Info("CH1入站 PLC写入10");
+                                        }
+                                        catch (Exception exx)
+                                        {
+                                            selnoviaLog.Instance.Error("CH1入站 PLC写入10异常 ,行号" + exx.StackTrace + " ", exx);
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                SetLabelText(lb_CH1MES_INstatus, "NG", Color.Red);
+                                SetUITextBox(tb_CH1MainMessage, "CH1 入站NG:" + rt1.data);
+                                if (HCPLC_client.Connected)
+                                {
+                                    lock (plcLock)
+                                    {
+                                        try
+                                        {
+                                            HCPLC_client.WriteSingleRegister(10, 0);
+                                            selnoviaLog.Instance.Info("CH1入站 PLC写入0");
+                                        }
+                                        catch (Exception exx)
+                                        {
+                                            selnoviaLog.Instance.Error("CH1入站 PLC写入0异常 ,行号" + exx.StackTrace + " ", exx);
+                                        }
+                                    }
+                                }
+                            }
+                            SetLabelText(lb_CH1MES_OUTstatus, "");
+                        });
+                    }
+                    else
+                    {
+                        if (HCPLC_client.Connected)
+                        {
+                            lock (plcLock)
+                            {
+                                try
+                                {
+                                    HCPLC_client.WriteSingleRegister(10, 10);
+                                    selnoviaLog.Instance.Info("CH1入站 PLC写入10");
+                                }
+                                catch (Exception exx)
+                                {
+                                    selnoviaLog.Instance.Error("CH1入站 PLC写入10异常 ,行号" + exx.StackTrace + " ", exx);
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    if (!codenum)
+                        SetUITextBox(tb_CH1MainMessage, string.Format("[CH1]当前条码长度{0},限定{1}", lb_CH1Code.Text.Length, tb_CH1codeLeng.Text));
+                    else if (!lianxu)
+                        SetUITextBox(tb_CH1MainMessage, "[CH1]当前条码重复");
+                    lb_CH1Code.Text = "";
+                }
+            }
+        }
+
+        private void bt_CH1Start_Click(object sender, EventArgs e)
+        {
+            ch1workstation = 0;
+        }
+
+        private void bt_CH1Reset_Click(object sender, EventArgs e)
+        {
+            ch1workstation = 1;
+        }
+
         #endregion
 
         #region CH2
@@ -154,6 +254,16 @@ namespace SLC1_N
             }
         }
 
+        private void bt_CH2Start_Click(object sender, EventArgs e)
+        {
+            ch2workstation = 0;
+        }
+
+        private void bt_CH2Reset_Click(object sender, EventArgs e)
+        {
+            ch2workstation = 1;
+        }
+
         #endregion
 
         #region CH3
@@ -252,6 +362,16 @@ namespace SLC1_N
             }
         }
 
+        private void bt_CH3Start_Click(object sender, EventArgs e)
+        {
+            ch3workstation = 0;
+        }
+
+        private void bt_CH3Reset_Click(object sender, EventArgs e)
+        {
+            ch3workstation = 1;
+        }
+
         #endregion
 
         #region CH4
@@ -345,6 +465,16 @@ namespace SLC1_N
             }
         }
 
+        private void bt_CH4Start_Click(object sender, EventArgs e)
+        {
+            ch4workstation = 0;
+        }
+
+        private void bt_CH4Reset_Click(object sender, EventArgs e)
+        {
+            ch4workstation = 1;
+        }
+
         #endregion
 
 
@@ -377,6 +507,102 @@ namespace SLC1_N
 
         #endregion
 
+        #region 界面更新
+
+        public void SetLabelText(Label label, string text)
+        {
+            if (label.InvokeRequired)
+            {
+                label.Invoke(new Action<Label, string>(SetLabelText), label, text);
+                return;
+            }
+            label.Text = text;
+        }
+
+        public void SetLabelText(Label label, string text, Color color)
+        {
+            if (label.InvokeRequired)
+            {
+                label.Invoke(new Action<Label, string, Color>(SetLabelText), label, text, color);
+                return;
+            }
+            label.Text = text;
+            label.ForeColor = color;
+        }
+
+        public void SetUITextBox(UITextBox textBox, string text)
+        {
+            if (textBox.InvokeRequired)
+            {
+                textBox.Invoke(new Action<UITextBox, string>(SetUITextBox), textBox, text);
+                return;
+            }
+            textBox.Text = text;
+        }
+
+        /// <summary>
+        /// 压力单位: 0 Pa, 1 kPa, 2 MPa, 3 bar, 4 psi; 其他显示代码。
+        /// </summary>
+        private void SetPUnit(int ch, int code)
+        {
+            string[] units = { "Pa", "kPa", "MPa", "bar", "psi" };
+            Label[] labels = { lb_CH1PUnit, lb_CH2PUnit, lb_CH3PUnit, lb_CH4PUnit };
+            SetLabelText(labels[ch - 1], code >= 0 && code < units.Length ? units[code] : code.ToString());
+        }
+
+        /// <summary>
+        /// 泄漏单位: 0 Pa, 1 Pa/s, 2 mL/min, 3 mL/s; 其他显示代码。
+        /// </summary>
+        private void SetLUnit(int ch, int code)
+        {
+            string[] units = { "Pa", "Pa/s", "mL/min", "mL/s" };
+            Label[] labels = { lb_CH1LUnit, lb_CH2LUnit, lb_CH3LUnit, lb_CH4LUnit };
+            SetLabelText(labels[ch - 1], code >= 0 && code < units.Length ? units[code] : code.ToString());
+        }
+
+        /// <summary>
+        /// 测试结果加到表格: CH1/CH3 在 DataGridView1, CH2/CH4 在 DataGridView2。
+        /// </summary>
+        private void Display(int CH, bool pass, string code)
+        {
+            UIDataGridView grid = CH % 2 == 1 ? DataGridView1 : DataGridView2;
+            grid.Rows.Add(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "CH" + CH, code, pass ? "OK" : "NG");
+        }
+
+        /// <summary>
+        /// 测试结果写入程序目录 Data\yyyy-MM-dd.csv, 新文件先写表头。
+        /// </summary>
+        private void CreateFile(int CH, bool pass, string code)
+        {
+            ModbusTCP_28[] clients = { LL28CH1client, LL28CH2client, LL28CH3client, LL28CH4client };
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            string path = Path.Combine(dir, DateTime.Now.ToString("yyyy-MM-dd") + ".csv");
+            string line = string.Join(",", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "CH" + CH, code, pass ? "OK" : "NG",
+                clients[CH - 1].readFloatF2(57), clients[CH - 1].readFloatF2(38));
+            lock (fileLock)
+            {
+                Directory.CreateDirectory(dir);
+                if (!File.Exists(path))
+                {
+                    File.AppendAllText(path, "时间,通道,条码,结果,测试压力,小泄漏" + Environment.NewLine, Encoding.UTF8);
+                }
+                File.AppendAllText(path, line + Environment.NewLine, Encoding.UTF8);
+            }
+        }
+
+        /// <summary>
+        /// 产量显示在主界面。
+        /// </summary>
+        private void UploadProductionData(int total, int ok, int ng, double rate)
+        {
+            SetLabelText(lb_TotalNum, total.ToString());
+            SetLabelText(lb_OKNum, ok.ToString());
+            SetLabelText(lb_NGNum, ng.ToString());
+            SetLabelText(lb_OKRate, rate.ToString("F2") + "%");
+        }
+
+        #endregion
+
         private void tb_CH1codeLeng_TextChanged(object sender, EventArgs e)
         {
             if (tcpSaoma_Enabled && saomaClient1 != null && !tb_CH1codeLeng.Text.IsNullOrEmpty())
@@ -398,6 +624,47 @@ namespace SLC1_N
         private void timer_SaomaStart_Tick(object sender, EventArgs e)
         {
             Slot_SaomaStart(1, false);
+            Slot_SaomaStart(2, false);
+        }
+
+        /// <summary>
+        /// 扫码枪 index 未连接时连接, restart 时总是重连。
+        /// </summary>
+        private void Slot_SaomaStart(int index, bool restart)
+        {
+            SaomaClient saomaClient = index == 1 ? saomaClient1 : saomaClient2;
+            if (saomaClient.Connected && !restart)
+            {
+                return;
+            }
+            try
+            {
+                saomaClient.Connect();
+                mxlLog.Instance.Info($"扫码枪{index}连接成功");
+            }
+            catch (Exception ex)
+            {
+                mxlLog.Instance.Info($"扫码枪{index}未连接: {ex.Message}");
+            }
+        }
+
+        /// <summary>
+        /// 条码放到本侧第一个空的条码标签 (扫码枪1: CH1, CH3; 扫码枪2: CH2, CH4)。
+        /// </summary>
+        private void Saoma_CodeReceived(Label first, Label second, string code)
+        {
+            if (first.Text.IsNullOrEmpty())
+            {
+                SetLabelText(first, code);
+            }
+            else if (second.Text.IsNullOrEmpty())
+            {
+                SetLabelText(second, code);
+            }
+            else
+            {
+                mxlLog.Instance.Info($"条码{code}没有空闲通道, 丢弃");
+            }
         }
 
         private void timer_nowTime_Tick(object sender, EventArgs e)
@@ -657,6 +924,7 @@ namespace SLC1_N
                 HttpWebResponse response = CreatePostHttpResponse(url + "/" + method, jsonPara);
                 var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 var text = streamReader.ReadToEnd();
+                response.Close();
                 Console.WriteLine(method + " 返回 value:" + text);
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
@@ -681,6 +949,7 @@ namespace SLC1_N
                 HttpWebResponse response = CreatePostHttpResponse(url + "/" + method, jsonPara);
                 var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 var text = streamReader.ReadToEnd();
+                response.Close();
                 Console.WriteLine(method + " 返回 value:" + text);
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
@@ -706,6 +975,7 @@ namespace SLC1_N
                 HttpWebResponse response = CreatePostHttpResponse(url + "/" + method, jsonPara);
                 var streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 var text = streamReader.ReadToEnd();
+                response.Close();
                 Console.WriteLine(method + " 返回 value:" + text);
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
@@ -770,6 +1040,20 @@ namespace SLC1_N
                 Form_Activate form_loading = new Form_Activate();
                 form_loading.Signal_LoginResult += new Form_Activate.MySignalHandler(Slot_MainShow);
                 OpenForm(form_loading,true);
+            }
+        }
+
+        private void OpenForm(Form form, bool topMost)
+        {
+            form.TopMost = topMost;
+            form.Show();
+        }
+
+        private void Slot_MainShow(bool result)
+        {
+            if (result)
+            {
+                this.Enabled = true;
             }
         }
 

@@ -1,11 +1,14 @@
 using System;
+using System.Configuration;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.Drawing;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using Sunny.UI;
-using SunnyUI.Common;
 using static SLC1_N.Form1;
 
 
@@ -17,10 +20,29 @@ namespace SLC1_N
         public ModbusTCP_28 LL28CH1client;
         public ModbusTCP_28 LL28CH2client;
         public ModbusTCP_28 LL28CH3client;
+        public ModbusTCP_28 LL28CH4client;
 
 
         //MES开关
         public static bool MESswitch;
+        //MES参数
+        public static string mes_urlip;
+        public static string mes_urlport;
+        public static string mes_partno;
+        public static string mes_station;
+        public static string mes_workorder;
+        public static string mes_equipmentno;
+        public static string mes_fixturecode;
+        public static string mes_plan;
+
+        //TCP扫码
+        public static bool tcpSaoma_Enabled;
+        SaomaClient saomaClient1;
+        SaomaClient saomaClient2;
+
+        private CancellationTokenSource cts;
+        private static readonly object fileLock = new object();
+        private int aaaaa;
 
 
 
@@ -29,6 +51,140 @@ namespace SLC1_N
         private int ch3workstation;
         private int ch4workstation;
 
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 读取 App.config, 连接测试仪、PLC 和扫码枪, 启动四个通道的状态机。
+        /// </summary>
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            var settings = ConfigurationManager.AppSettings;
+            MESswitch = Convert.ToBoolean(settings["MESswitch"]);
+            mes_urlip = settings["mes_urlip"];
+            mes_urlport = settings["mes_urlport"];
+            mes_partno = settings["mes_partno"];
+            mes_station = settings["mes_station"];
+            mes_workorder = settings["mes_workorder"];
+            mes_equipmentno = settings["mes_equipmentno"];
+            mes_fixturecode = settings["mes_fixturecode"];
+            mes_plan = settings["mes_plan"];
+            tcpSaoma_Enabled = Convert.ToBoolean(settings["tcpSaoma_Enabled"]);
+
+            m_production = new ProductionRecord();
+            cts = new CancellationTokenSource();
+            LL28CH1client = new ModbusTCP_28(settings["LL28CH1"], cts.Token);
+            LL28CH2client = new ModbusTCP_28(settings["LL28CH2"], cts.Token);
+            LL28CH3client = new ModbusTCP_28(settings["LL28CH3"], cts.Token);
+            LL28CH4client = new ModbusTCP_28(settings["LL28CH4"], cts.Token);
+
+            string[] plc = settings["HCPLC"].Split(':');
+            HCPLC_client = new EasyModbus.ModbusClient(plc[0], Convert.ToInt32(plc[1]));
+            try
+            {
+                HCPLC_client.Connect();
+                mxlLog.Instance.Info("PLC连接成功");
+            }
+            catch (Exception ex)
+            {
+                mxlLog.Instance.Info("PLC未连接: " + ex.Message);
+            }
+
+            saomaClient1 = new SaomaClient(settings["Saoma1"]);
+            saomaClient1.CodeReceived += code => Saoma_CodeReceived(lb_CH1Code, lb_CH3Code, code);
+            saomaClient2 = new SaomaClient(settings["Saoma2"]);
+            saomaClient2.CodeReceived += code => Saoma_CodeReceived(lb_CH2Code, lb_CH4Code, code);
+            tb_CH1codeLeng.Text = settings["CH1codeLeng"];
+            tb_CH2codeLeng.Text = settings["CH2codeLeng"];
+            tb_CH3codeLeng.Text = settings["CH3codeLeng"];
+            tb_CH4codeLeng.Text = settings["CH4codeLeng"];
+            if (tcpSaoma_Enabled)
+            {
+                Slot_SaomaStart(1, true);
+                Slot_SaomaStart(2, true);
+                timer_SaomaStart.Start();
+            }
+
+            Task.Factory.StartNew(() => RunMachine1(cts.Token), TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() => RunMachine2(cts.Token), TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() => RunMachine3(cts.Token), TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() => RunMachine4(cts.Token), TaskCreationOptions.LongRunning);
+        }
+
+        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            cts.Cancel();
+            saomaClient1.Close();
+            saomaClient2.Close();
+            lock (plcLock)
+            {
+                HCPLC_client.Disconnect();
+            }
+        }
+
+
+        /// <summary>
+        /// Same loop as RunMachine3, driving CH1machine. The step interval is 500 ms and it starts
+        /// in standby (state 6).
+        /// </summary>
+        private void RunMachine1(CancellationToken token)
+        {
+            ch1workstation = 6;
+            while (!token.IsCancellationRequested)
+            {
+                try
+                {
+                    Thread.Sleep(500);
+                    if (!token.IsCancellationRequested)
+                    {
+                        CH1machine();
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                    // 正常中断
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"CH1状态机更新错误: {ex.Message} ,行号{ex.StackTrace}");
+                    mxlLog.Instance.Error($"CH1状态机更新错误 ,行号{ex.StackTrace} ", ex);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same loop as RunMachine3, driving CH2machine. The step interval is 500 ms and it starts
+        /// in standby (state 6).
+        /// </summary>
+        private void RunMachine2(CancellationToken token)
+        {
+            ch2workstation = 6;
+            while (!token.IsCancellationRequested)
+            {
+                try
+                {
+                    Thread.Sleep(500);
+                    if (!token.IsCancellationRequested)
+                    {
+                        CH2machine();
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                    // 正常中断
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"CH2状态机更新错误: {ex.Message} ,行号{ex.StackTrace}");
+                    mxlLog.Instance.Error($"CH2状态机更新错误 ,行号{ex.StackTrace} ", ex);
+                }
+            }
+        }
 
         /// <summary>
         /// Runs on a worker thread until the token is cancelled. Each pass waits 500 ms and then
@@ -826,6 +982,241 @@ namespace SLC1_N
 
 
 
+        /// <summary>
+        /// The same state machine as CH1machine, for CH4. It uses the CH4 tester and labels and PLC
+        /// register 13.
+        /// </summary>
+        public void CH4machine()
+        {
+
+            switch (ch4workstation)
+            {
+                case 0://启动
+                    SetLabelText(lb_CH4_Status, "启动");
+                    LL28CH4client.writeCoil("0", true);
+                    ch4workstation = 2;
+
+
+                    break;
+
+                case 1://复位
+                    pb_CH4progressBar.Value = 0;
+                    SetLabelText(lb_CH4_Status, "复位");
+                    LL28CH4client.writeCoil("1", true);
+                    ch4workstation = 6;
+                    break;
+                case 2://准备
+                    {
+                        CH4TestTime.startTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        SetLabelText(lb_CH4_Result, "");
+                        SetLabelText(lb_CH4_Status, "准备");
+                        // The same sum of registers 6 to 9 divided by 10, which sets the bar's
+                        // Maximum.
+                        int ll28 = Convert.ToInt32((double)LL28CH4client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[9] / 10);
+                        pb_CH4progressBar.Value = 0;
+                        pb_CH4progressBar.Maximum = (ll28 + 1) * 10;
+                        if (LL28CH4client.ArrCoil[2] == true)
+                        {
+                            ch4workstation = 3;
+                        }
+                        break;
+                    }
+                case 6:
+                    SetLabelText(lb_CH4_Status, "待机");
+                    if (LL28CH4client.ArrCoil[2] == true)
+                    {
+                        ch4workstation = 2;
+                    }
+                    break;
+
+                case 3:
+                    {
+                        int test = Convert.ToInt32(LL28CH4client.ArrRegister[34]);
+                        switch (test)
+                        {
+                            case 1:
+                                SetLabelText(lb_CH4_Status, "准备");
+                                break;
+                            case 2:
+                                SetLabelText(lb_CH4_Status, "充气");
+                                break;
+                            case 3:
+                                SetLabelText(lb_CH4_Status, "平衡");
+                                break;
+                            case 4:
+                                SetLabelText(lb_CH4_Status, "检测");
+                                break;
+                            case 5:
+                                SetLabelText(lb_CH4_Status, "排气");
+                                break;
+                            default:
+                                break;
+                        }
+                        int pressureunit = Convert.ToInt32(LL28CH4client.ArrRegister[27]);
+                        SetPUnit(4, pressureunit);
+                        int leakunit = Convert.ToInt32(LL28CH4client.ArrRegister[28]);
+                        SetLUnit(4, leakunit);
+                        string nowPressure = LL28CH4client.readFloatF2(48);
+                        SetLabelText(lb_CH4nowPressure, nowPressure);
+                        string TestPressure = LL28CH4client.readFloatF2(57);
+                        SetLabelText(lb_CH4_TestPressure, TestPressure);
+                        string BigLeak = LL28CH4client.readFloatF2(35);
+                        SetLabelText(lb_CH4BigLeak, BigLeak);
+
+
+                        string SmallLeak = LL28CH4client.readFloatF2(38);
+                        // The displayed small leak value is capped at 2000. Text that does not
+                        // parse is shown unchanged.
+                        if (StringEx.ToDouble(SmallLeak, 0.0) > 2000.0)
+                        {
+                            SmallLeak = "2000";
+                        }
+                        SetLabelText(lb_CH4_SmallLeak, SmallLeak);
+
+                        int ll281 = pb_CH4progressBar.Value + 5;
+                        pb_CH4progressBar.Value = ll281;
+                        if (ll281 >= pb_CH4progressBar.Maximum)
+                        {
+                            ll281 = pb_CH4progressBar.Maximum;
+                            pb_CH4progressBar.Value = ll281;
+                        }
+
+
+                        // Coil 2 false ends the test. Register 41 gives 1 for OK and 2 for NG, and
+                        // any other value returns to standby.
+                        if (LL28CH4client.ArrCoil[2] != true)
+                        {
+                            int OUTResult = Convert.ToInt32(LL28CH4client.ArrRegister[41]);
+                            string ok = "";
+                            if (OUTResult == 1)
+                            {
+                                ok = "OK";
+                                //1.2  显示结果
+                                SetLabelText(lb_CH4_Result, "OK", Color.Green);
+                            }
+                            else if (OUTResult == 2)
+                            {
+                                ok = "NG";
+                                //2.2 显示结果
+                                SetLabelText(lb_CH4_Result, "NG", Color.Red);
+                            }
+                            else
+                            {
+                                ok = "";
+                                SetLabelText(lb_CH4_Result, "");
+                            }
+                            if (ok != "")
+                            {
+                                ch4workstation = 4;
+                            }
+                            else
+                            {
+                                pb_CH4progressBar.Value = 0;
+                                ch4workstation = 6;
+                            }
+                        }
+                        break;
+                    }
+                case 4:
+                    {
+                        SetLabelText(lb_CH4_Status, "完成");
+                        CH4TestTime.stopTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        string nowPressure = LL28CH4client.readFloatF2(48);
+                        SetLabelText(lb_CH4nowPressure, nowPressure);
+                        string TestPressure = LL28CH4client.readFloatF2(57);
+                        SetLabelText(lb_CH4_TestPressure, TestPressure);
+                        string BigLeak = LL28CH4client.readFloatF2(35);
+                        SetLabelText(lb_CH4BigLeak, BigLeak);
+                        string SmallLeak = LL28CH4client.readFloatF2(38);
+                        if (StringEx.ToDouble(SmallLeak, 0.0) > 2000.0)
+                        {
+                            SmallLeak = "2000";
+                        }
+                        SetLabelText(lb_CH4_SmallLeak, SmallLeak);
+                        // The result is read again here. Only 1 or 2 updates the counters.
+                        int OUTResult = Convert.ToInt32(LL28CH4client.ArrRegister[41]);
+                        bool passNG = false;
+                        if (OUTResult == 1)
+                        {
+                            m_production.AddOK();
+                            SetLabelText(lb_CH4_Result, "OK", Color.Green);
+                            passNG = true;
+                        }
+                        else if (OUTResult == 2)
+                        {
+                            m_production.AddNG();
+                            SetLabelText(lb_CH4_Result, "NG", Color.Red);
+                            passNG = false;
+                        }
+                        else
+                        {
+                            SetLabelText(lb_CH4_Result, "");
+                        }
+                        //smt回写
+                        UploadProductionData(m_production.GetTotal(), m_production.GetOK(), m_production.GetNG(), m_production.GetOKRate());
+
+                        // Reporting waits for coil 2 to be false and stays in state 4 until it is.
+                        if (LL28CH4client.ArrCoil[2] != true)
+                        {
+                            pb_CH4progressBar.Value = pb_CH4progressBar.Maximum;
+
+
+                            if (MESswitch == true)
+                            {
+                                // MES outbound runs before lb_CH4Code is cleared below.
+                                RtValue result = chuzhan(4, lb_CH4Code.Text, passNG);
+                                if (result.result == true)
+                                {
+                                    SetLabelText(lb_CH4MES_OUTstatus, "PASS", Color.Green);
+                                }
+                                else
+                                {
+                                    SetLabelText(lb_CH4MES_OUTstatus, "NG", Color.Red);
+                                    SetUITextBox(tb_CH2MainMessage, "CH4 出站NG:" + result.data);
+                                }
+                            }
+
+
+                            DataGridView2.Invoke(new Action<int, bool, string>(Display), new object[] { 4, passNG, lb_CH4Code.Text });
+                            CreateFile(4, passNG, lb_CH4Code.Text);
+
+
+                            if (HCPLC_client.Connected)
+                            {
+                                lock (plcLock)
+                                {
+                                    try
+                                    {
+                                        // Writing 0 to register 13 clears CH4's start signal. The
+                                        // write is done under the shared plcLock.
+                                        HCPLC_client.WriteSingleRegister(13, 0);
+                                        mxlLog.Instance.Info($"CH4清除PLC信号");
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        mxlLog.Instance.Error($"CH4清除PLC信号异常 ,行号{ex.StackTrace} ", ex);
+                                    }
+                                }
+
+                            }
+
+
+                            // The code is cleared last, after MES, the grid and the file have used
+                            // it.
+                            lb_CH4Code.Text = "";
+                            ch4workstation = 6;
+                        }
+                        break;
+                    }
+
+                default:
+                    break;
+            }
+
+        }
+
+
+
         Label lb_CH2_Result;
         Label lb_CH2_Status;
         UIProcessBar pb_CH2progressBar;
@@ -871,8 +1262,19 @@ namespace SLC1_N
         Label lb_CH3BigLeak;
         Label lb_CH3_TestPressure;
 
+        Label lb_CH4nowPressure;
+        Label lb_CH4Code;
+        public Label lb_CH4MES_OUTstatus;
+        Label lb_CH4_Result;
+        Label lb_CH4_Status;
+        UIProcessBar pb_CH4progressBar;
+        Label lb_CH4_SmallLeak;
+        Label lb_CH4BigLeak;
+        Label lb_CH4_TestPressure;
+
         TestTime CH1TestTime;
         TestTime CH2TestTime;
         TestTime CH3TestTime;
+        TestTime CH4TestTime;
     }
 }
