@@ -1,5 +1,6 @@
-// 激活记录: 程序目录下的 Activation.ini (status=True/False, expiry=yyyy-MM-dd)。
-// Activate(code) 是供应商激活码校验的替身: 该校验不属于本程序, 这里总是拒绝。
+// The activation record is Activation.ini beside the program (status=True/False, expiry=yyyy-MM-dd).
+// Activate(code) is a stand-in for the supplier's code check, which is not part of this program:
+// it always refuses.
 using System;
 using System.IO;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 记录不存在、状态为 false 或日期已过时为过期 (true)。
+        /// True (expired) when the record is missing, its status is false or its date has passed.
         /// </summary>
         public static bool CheckActivationExpiry()
         {
@@ -30,7 +31,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 替身: 总是拒绝。
+        /// Stand-in: always refuses.
         /// </summary>
         public static bool Activate(string code)
         {

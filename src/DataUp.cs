@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace SLC1_N
 {
     /// <summary>
-    /// 上传到 MES 的测试数据 (AutoSubmitTestItem 的 josnData), 以及入站、出站的请求。
+    /// The test data sent to the MES (as josnData of AutoSubmitTestItem), and the check-in and
+    /// check-out requests.
     /// </summary>
     public class DataUp
     {
@@ -43,7 +44,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 入站 (AutoVerificationTestSN)
+        /// Check-in (AutoVerificationTestSN).
         /// </summary>
         public class SNVerification
         {
@@ -58,7 +59,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 出站 (AutoSubmitTestResults)
+        /// Check-out (AutoSubmitTestResults).
         /// </summary>
         public class SubmitTestResults
         {
@@ -79,7 +80,7 @@ namespace SLC1_N
     }
 
     /// <summary>
-    /// 测试项上传 (AutoSubmitTestItem): josnData 是序列化后的 DataUp。
+    /// Item upload (AutoSubmitTestItem): josnData holds the serialized DataUp.
     /// </summary>
     public class SubmitTestItem
     {

@@ -541,7 +541,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 压力单位: 0 Pa, 1 kPa, 2 MPa, 3 bar, 4 psi; 其他显示代码。
+        /// Pressure unit codes: 0 Pa, 1 kPa, 2 MPa, 3 bar, 4 psi. Another code is shown as the number.
         /// </summary>
         private void SetPUnit(int ch, int code)
         {
@@ -551,7 +551,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 泄漏单位: 0 Pa, 1 Pa/s, 2 mL/min, 3 mL/s; 其他显示代码。
+        /// Leak unit codes: 0 Pa, 1 Pa/s, 2 mL/min, 3 mL/s. Another code is shown as the number.
         /// </summary>
         private void SetLUnit(int ch, int code)
         {
@@ -561,7 +561,8 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 测试结果加到表格: CH1/CH3 在 DataGridView1, CH2/CH4 在 DataGridView2。
+        /// Adds the result to the grid of the channel's side: CH1/CH3 DataGridView1, CH2/CH4
+        /// DataGridView2.
         /// </summary>
         private void Display(int CH, bool pass, string code)
         {
@@ -570,7 +571,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 测试结果写入程序目录 Data\yyyy-MM-dd.csv, 新文件先写表头。
+        /// Appends the result to Data\yyyy-MM-dd.csv beside the program, with a header in a new file.
         /// </summary>
         private void CreateFile(int CH, bool pass, string code)
         {
@@ -591,7 +592,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 产量显示在主界面。
+        /// Shows the production figures on the main window.
         /// </summary>
         private void UploadProductionData(int total, int ok, int ng, double rate)
         {
@@ -628,7 +629,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 扫码枪 index 未连接时连接, restart 时总是重连。
+        /// Connects scanner index when it is not connected, or always when restart is set.
         /// </summary>
         private void Slot_SaomaStart(int index, bool restart)
         {
@@ -649,7 +650,8 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 条码放到本侧第一个空的条码标签 (扫码枪1: CH1, CH3; 扫码枪2: CH2, CH4)。
+        /// Puts a scanned code in the first empty code label of the scanner's side (scanner 1: CH1
+        /// then CH3; scanner 2: CH2 then CH4).
         /// </summary>
         private void Saoma_CodeReceived(Label first, Label second, string code)
         {

@@ -12,8 +12,9 @@ namespace SLC1_N
         private System.ComponentModel.IContainer components = null;
 
         /// <summary>
-        /// 设计器支持所需的方法: 主界面上方是两侧的信息框、产量和时间, 中间是四个通道,
-        /// 下方是左侧 (CH1/CH3) 和右侧 (CH2/CH4) 的结果表格。
+        /// 设计器支持所需的方法。
+        /// The message boxes, production figures and clock are at the top, the four channels in the
+        /// middle, and the grids of the left (CH1/CH3) and right (CH2/CH4) side below.
         /// </summary>
         private void InitializeComponent()
         {
@@ -147,7 +148,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 标题 caption 和它右边的数值标签。
+        /// A caption and the value label to its right.
         /// </summary>
         private Label NewValue(Control parent, string name, string caption, int x, int y, int width)
         {

@@ -58,7 +58,8 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 读取 App.config, 连接测试仪、PLC 和扫码枪, 启动四个通道的状态机。
+        /// Reads App.config, connects the testers, the PLC and the scanners, and starts the four
+        /// channel state machines on one CancellationTokenSource, cancelled when the form closes.
         /// </summary>
         private void Form1_Load(object sender, EventArgs e)
         {

@@ -5,7 +5,8 @@ using System.Windows.Forms;
 namespace SLC1_N
 {
     /// <summary>
-    /// 激活窗口: 输入激活码, 通过后写入激活状态并发出 Signal_LoginResult(true)。
+    /// The activation dialog. A code that passes writes the activation status and raises
+    /// Signal_LoginResult(true).
     /// </summary>
     public class Form_Activate : Form
     {

@@ -5,8 +5,8 @@ using EasyModbus;
 namespace SLC1_N
 {
     /// <summary>
-    /// 一台 LL28 气密测试仪 (Modbus TCP): 在自己的线程里轮询线圈和保持寄存器 0..59,
-    /// 断线后重连。
+    /// One LL28 leak tester on Modbus TCP. Its coils and holding registers 0..59 are polled into
+    /// ArrCoil and ArrRegister on a thread of its own, which reconnects when the link drops.
     /// </summary>
     public class ModbusTCP_28
     {
@@ -45,7 +45,7 @@ namespace SLC1_N
                 }
                 catch (Exception ex)
                 {
-                    // 只在断开时记一次, 之后每秒重连
+                    // Logged once when the link drops, then retried every second.
                     if (linked)
                     {
                         mxlLog.Instance.Info("LL28 " + address + " 未连接: " + ex.Message);
@@ -70,7 +70,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 寄存器 address (高位字) 和 address+1 (低位字) 组成的浮点数。
+        /// The float in register address (high word) and address+1 (low word), as text.
         /// </summary>
         public string readFloat(int address)
         {

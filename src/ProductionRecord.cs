@@ -1,7 +1,7 @@
 namespace SLC1_N
 {
     /// <summary>
-    /// 产量统计, 各通道的线程共用。
+    /// Production counters, shared by the channel threads.
     /// </summary>
     public class ProductionRecord
     {
@@ -35,7 +35,7 @@ namespace SLC1_N
         }
 
         /// <summary>
-        /// 良率 (%), 总数为 0 时为 0。
+        /// OK / total as a percentage, 0 when the total is 0.
         /// </summary>
         public double GetOKRate()
         {

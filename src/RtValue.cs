@@ -1,7 +1,7 @@
 namespace SLC1_N
 {
     /// <summary>
-    /// MES 调用的结果: result 是否通过, data 是服务器的原始回复。
+    /// The outcome of an MES call: result is the pass, data the server's raw reply.
     /// </summary>
     public class RtValue
     {

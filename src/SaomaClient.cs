@@ -7,8 +7,8 @@ using System.Threading;
 namespace SLC1_N
 {
     /// <summary>
-    /// TCP 扫码枪: 在自己的线程里读取, 每行 (CR 或 LF 结尾) 长度等于 codeLength 的条码交给
-    /// CodeReceived, 其他的记日志后丢弃。
+    /// A TCP barcode scanner, read on a thread of its own. Each line (CR or LF ended) whose length
+    /// is codeLength goes to CodeReceived; other lines are logged and dropped.
     /// </summary>
     public class SaomaClient
     {

@@ -1,7 +1,7 @@
 namespace SLC1_N
 {
     /// <summary>
-    /// 一次测试的开始和结束时间 (yyyy-MM-dd HH:mm:ss)。
+    /// Start and stop time of one test (yyyy-MM-dd HH:mm:ss).
     /// </summary>
     public struct TestTime
     {

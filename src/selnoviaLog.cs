@@ -4,7 +4,8 @@ using System.IO;
 namespace SLC1_N
 {
     /// <summary>
-    /// 日志: 程序目录 Log\yyyy-MM-dd.log, 每行时间、级别和内容, 多线程共用。
+    /// The log: Log\yyyy-MM-dd.log beside the program, one line of time, level and text per entry,
+    /// shared by all threads.
     /// </summary>
     public class selnoviaLog
     {
@@ -43,7 +44,7 @@ namespace SLC1_N
     }
 
     /// <summary>
-    /// 同一个日志的另一个名字。
+    /// Another name for the same log.
     /// </summary>
     public class mxlLog : selnoviaLog
     {

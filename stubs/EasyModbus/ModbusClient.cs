@@ -98,7 +98,7 @@ namespace EasyModbus
             }
             catch (IOException)
             {
-                // 连接出错后断开, 由调用者重连
+                // A broken link is dropped; the caller connects again.
                 Disconnect();
                 throw;
             }

@@ -209,7 +209,7 @@ namespace SLC1_N.Tests
             ((Button)dialog.Controls.Find("bt_Activate", true)[0]).PerformClick();
             Assert.Equal("激活码无效", dialog.Controls.Find("lb_ActivateMessage", true)[0].Text);
             Assert.False(form.Enabled);
-            Assert.False(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Activation.ini")).Contains("status=True"));
+            Assert.DoesNotContain("status=True", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Activation.ini")));
         }
     }
 }
