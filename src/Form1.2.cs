@@ -58,7 +58,7 @@ namespace SLC1_N
                     {
                         Task.Run(() =>
                         {
-                            var rt1 = ruzhan(3, lb_CH1Code.Text);
+                            var rt1 = ruzhan(1, lb_CH1Code.Text);
                             if (rt1.result)
                             {
                                 SetLabelText(lb_CH1MES_INstatus, "PASS", Color.Green);
