@@ -1,7 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
-using System.Text;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using System.Drawing;
