@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -56,9 +57,10 @@ namespace SLC1_N
 
                     if (MESswitch)
                     {
+                        string code = lb_CH1Code.Text;
                         Task.Run(() =>
                         {
-                            var rt1 = ruzhan(1, lb_CH1Code.Text);
+                            var rt1 = ruzhan(1, code);
                             if (rt1.result)
                             {
                                 SetLabelText(lb_CH1MES_INstatus, "PASS", Color.Green);
@@ -165,12 +167,10 @@ namespace SLC1_N
 
                     if (MESswitch)
                     {
+                        string code = lb_CH2Code.Text;
                         Task.Run(() =>
                         {
-                            // The lambda reads lb_CH2Code.Text from a worker thread when the task
-                            // runs, not when the scan was accepted, so a later change to the label
-                            // can change which barcode is checked in.
-                            var rt1 = ruzhan(2, lb_CH2Code.Text);
+                            var rt1 = ruzhan(2, code);
                             if (rt1.result)
                             {
                                 SetLabelText(lb_CH2MES_INstatus, "PASS", Color.Green);
@@ -280,12 +280,10 @@ namespace SLC1_N
 
                     if (MESswitch)
                     {
+                        string code = lb_CH3Code.Text;
                         Task.Run(() =>
                         {
-                            // The lambda reads lb_CH3Code.Text from a worker thread when the task
-                            // runs, not when the scan was accepted, so a later change to the label
-                            // can change which barcode is checked in.
-                            var rt1 = ruzhan(3, lb_CH3Code.Text);
+                            var rt1 = ruzhan(3, code);
                             if (rt1.result)
                             {
                                 SetLabelText(lb_CH3MES_INstatus, "PASS", Color.Green);
@@ -388,9 +386,10 @@ namespace SLC1_N
 
                     if (MESswitch)
                     {
+                        string code = lb_CH4Code.Text;
                         Task.Run(() =>
                         {
-                            var rt1 = ruzhan(4, lb_CH4Code.Text);
+                            var rt1 = ruzhan(4, code);
                             if (rt1.result)
                             {
                                 SetLabelText(lb_CH4MES_INstatus, "PASS", Color.Green);
@@ -606,19 +605,18 @@ namespace SLC1_N
 
         private void tb_CH1codeLeng_TextChanged(object sender, EventArgs e)
         {
-            if (tcpSaoma_Enabled && saomaClient1 != null && !tb_CH1codeLeng.Text.IsNullOrEmpty())
+            if (tcpSaoma_Enabled && saomaClient1 != null && !tb_CH1codeLeng.Text.IsNullOrEmpty() && int.TryParse(tb_CH1codeLeng.Text, out int codeLength))
             {
-                // Convert.ToInt32 throws on non-numeric input such as "1a", and this handler has
-                // no catch.
-                saomaClient1.codeLength = Convert.ToInt32(tb_CH1codeLeng.Text);
+                // A text that is not a number, such as "1a", keeps the scanner's length as it was.
+                saomaClient1.codeLength = codeLength;
             }
         }
 
         private void tb_CH2codeLeng_TextChanged(object sender, EventArgs e)
         {
-            if (tcpSaoma_Enabled && saomaClient2 != null && !tb_CH2codeLeng.Text.IsNullOrEmpty())
+            if (tcpSaoma_Enabled && saomaClient2 != null && !tb_CH2codeLeng.Text.IsNullOrEmpty() && int.TryParse(tb_CH2codeLeng.Text, out int codeLength))
             {
-                saomaClient2.codeLength = Convert.ToInt32(tb_CH2codeLeng.Text);
+                saomaClient2.codeLength = codeLength;
             }
         }
 
@@ -714,14 +712,13 @@ namespace SLC1_N
             _info.intime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             var _strvalue = HttpPostWebService(_info, "AutoVerificationTestSN");
             Console.WriteLine("AutoVerificationTestSN 返回 result:" + _strvalue);
-            // Any response containing OK, TRUE or PASS in upper or lower case counts as a pass. A
-            // body that only mentions one of these words inside an error text also passes. Mixed
-            // case such as "Ok" does not pass, and an empty string from a failed call counts as
-            // NG.
+            // A response passes when it holds OK, TRUE or PASS in upper or lower case as a word of
+            // its own, not inside a longer run of letters and digits such as a code ("B0OK02"). A
+            // body that mentions one of these words on its own inside an error text also passes.
+            // Mixed case such as "Ok" does not pass, and an empty string from a failed call counts
+            // as NG.
             if (
-                _strvalue.Contains("OK") || _strvalue.Contains("ok") ||
-                _strvalue.Contains("TRUE") || _strvalue.Contains("true") ||
-                _strvalue.Contains("PASS") || _strvalue.Contains("pass")
+                Regex.IsMatch(_strvalue, "(?<![A-Za-z0-9])(OK|ok|TRUE|true|PASS|pass)(?![A-Za-z0-9])")
                 )
             {
                 rt.result = true;
@@ -762,9 +759,7 @@ namespace SLC1_N
             // the result submission passes, and the caller then gets the UpdateItems outcome
             // rather than this one.
             if (
-                _strvalue2.Contains("OK") || _strvalue2.Contains("ok") ||
-                _strvalue2.Contains("TRUE") || _strvalue2.Contains("true") ||
-                _strvalue2.Contains("PASS") || _strvalue2.Contains("pass")
+                Regex.IsMatch(_strvalue2, "(?<![A-Za-z0-9])(OK|ok|TRUE|true|PASS|pass)(?![A-Za-z0-9])")
                 )
             {
                 rt.result = true;
@@ -892,9 +887,7 @@ namespace SLC1_N
             var _strvalue = HttpPostWebService(info, "AutoSubmitTestItem");
             Console.WriteLine("AutoSubmitTestItem 返回 result:" + _strvalue);
             if (
-                _strvalue.Contains("OK") || _strvalue.Contains("ok") ||
-                _strvalue.Contains("TRUE") || _strvalue.Contains("true") ||
-                _strvalue.Contains("PASS") || _strvalue.Contains("pass")
+                Regex.IsMatch(_strvalue, "(?<![A-Za-z0-9])(OK|ok|TRUE|true|PASS|pass)(?![A-Za-z0-9])")
                 )
             {
                 rt.result = true;
@@ -910,7 +903,7 @@ namespace SLC1_N
 
         /// <summary>
         /// Every failure, including timeouts, connection errors and non-2xx statuses raised by
-        /// GetResponse, is swallowed here and yields an empty string. Callers therefore never see
+        /// GetResponse, is logged here and yields an empty string. Callers therefore never see
         /// an exception and treat the empty string as NG.
         /// </summary>
         public string HttpPostWebService(DataUp.SNVerification info, string method)
@@ -931,8 +924,9 @@ namespace SLC1_N
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
             return pResult;
         }
@@ -956,8 +950,9 @@ namespace SLC1_N
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
             return pResult;
         }
@@ -982,8 +977,9 @@ namespace SLC1_N
                 selnoviaLog.Instance.MESDebug(method + " 返回 value:" + text + "\n");
                 return text;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
             return pResult;
         }

@@ -78,7 +78,7 @@ public class MesServer : IDisposable
             case "AutoVerificationTestSN":
                 if (o == null) return No("数据格式错误");
                 if (barcode == "") return No("条码为空");
-                if (Results.TryGetValue(barcode, out var r) && r == "OK") return No("条码已测试合格");
+                if (Results.TryGetValue(barcode, out var r) && r == "OK") return No("条码已测试合格:" + barcode);
                 CheckedIn.Add(barcode);
                 return Yes("入站成功");
             case "AutoSubmitTestResults":

@@ -143,13 +143,14 @@ namespace SLC1_N.Tests
         [Fact]
         public void ScannedCodesAreCheckedInOrRefused()
         {
-            lock (hosts.Mes) hosts.Mes.Results["B000000002"] = "OK";
+            lock (hosts.Mes) hosts.Mes.Results["B0000OK002"] = "OK";
             lock (hosts.Plc) hosts.Plc.Registers[13] = 99;
 
             Scan(hosts.Scanner2, "B000000001", "lb_CH2Code");
             WaitFor(() => Text("lb_CH2MES_INstatus") == "PASS" && Read(hosts.Plc, 11) == 10, "CH2 released");
-            // CH2 holds a code, so the next code of scanner 2 goes to CH4; it already passed here.
-            Scan(hosts.Scanner2, "B000000002", "lb_CH4Code");
+            // CH2 holds a code, so the next code of scanner 2 goes to CH4; it already passed here,
+            // and the OK inside the code that the refusal names does not pass it.
+            Scan(hosts.Scanner2, "B0000OK002", "lb_CH4Code");
             WaitFor(() => Text("lb_CH4MES_INstatus") == "NG" && Read(hosts.Plc, 13) == 0, "CH4 blocked");
             Assert.StartsWith("CH4 入站NG:", Text("tb_CH2MainMessage"));
         }
@@ -174,6 +175,7 @@ namespace SLC1_N.Tests
         [Fact]
         public void CodeLengthBoxSetsTheScannersLength()
         {
+            Get<TextBox>("tb_CH2codeLeng").Text = "1a";
             Get<TextBox>("tb_CH2codeLeng").Text = "12";
             hosts.Scanner2.Send("D000000001");
             Scan(hosts.Scanner2, "D00000000002", "lb_CH2Code");
