@@ -29,8 +29,8 @@ namespace SLC1_N
         {
             // The counter marks every tenth press as NG: presses 1, 11, 21 and so on add an NG and
             // all others add an OK.
-            aaaaa++;
-            if (aaaaa%10==1)
+            testClickCount++;
+            if (testClickCount%10==1)
             {
                 m_production.AddNG();
             }

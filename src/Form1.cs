@@ -40,7 +40,7 @@ namespace SLC1_N
 
         private CancellationTokenSource cts;
         private static readonly object fileLock = new object();
-        private int aaaaa;
+        private int testClickCount;
 
 
 
