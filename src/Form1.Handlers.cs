@@ -1035,9 +1035,9 @@ namespace SLC1_N
             {
                 ActivationManager.WriteActivationStatus(false);
                 this.Enabled = false;
-                Form_Activate form_loading = new Form_Activate();
-                form_loading.Signal_LoginResult += new Form_Activate.MySignalHandler(Slot_MainShow);
-                OpenForm(form_loading,true);
+                Form_Activate form_Activate = new Form_Activate();
+                form_Activate.Signal_LoginResult += new Form_Activate.MySignalHandler(Slot_MainShow);
+                OpenForm(form_Activate,true);
             }
         }
 

@@ -288,12 +288,12 @@ namespace SLC1_N
                         // Registers 6 to 9 are each divided by 10 and rounded to an integer, then
                         // added up. Example: 30, 50, 100 and 20 give 3 + 5 + 10 + 2 = 20.
                         // Convert.ToInt32 rounds halves to even, so 25 gives 2, not 3.
-                        int ll28 = Convert.ToInt32((double)LL28CH1client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[9] / 10);
+                        int testSeconds = Convert.ToInt32((double)LL28CH1client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH1client.ArrRegister[9] / 10);
                         pb_CH1progressBar.Value = 0;
                         // The bar goes up by 5 per testing tick, so Maximum = (sum + 1) * 10 fills
                         // in 2 * (sum + 1) ticks. For a sum of 20, Maximum is 210, which takes 42
                         // ticks.
-                        pb_CH1progressBar.Maximum = (ll28 + 1) * 10;
+                        pb_CH1progressBar.Maximum = (testSeconds + 1) * 10;
                         if (LL28CH1client.ArrCoil[2] == true)
                         {
                             ch1workstation = 3;
@@ -313,8 +313,8 @@ namespace SLC1_N
                         // Register 34 gives the current test stage, shown as prepare, fill,
                         // settle, test or exhaust for values 1 to 5. Any other value leaves the
                         // last stage text on screen.
-                        int test = Convert.ToInt32(LL28CH1client.ArrRegister[34]);
-                        switch (test)
+                        int stage = Convert.ToInt32(LL28CH1client.ArrRegister[34]);
+                        switch (stage)
                         {
                             case 1:
                                 SetLabelText(lb_CH1_Status, "准备");
@@ -362,12 +362,12 @@ namespace SLC1_N
                         SetLabelText(lb_CH1_SmallLeak, SmallLeak);
                         // The bar value is raised before the check against Maximum. The check then
                         // pins it at Maximum, so it never reports more than full.
-                        int ll281 = pb_CH1progressBar.Value + 5;
-                        pb_CH1progressBar.Value = ll281;
-                        if (ll281 >= pb_CH1progressBar.Maximum)
+                        int barValue = pb_CH1progressBar.Value + 5;
+                        pb_CH1progressBar.Value = barValue;
+                        if (barValue >= pb_CH1progressBar.Maximum)
                         {
-                            ll281 = pb_CH1progressBar.Maximum;
-                            pb_CH1progressBar.Value = ll281;
+                            barValue = pb_CH1progressBar.Maximum;
+                            pb_CH1progressBar.Value = barValue;
                         }
 
 
@@ -549,10 +549,10 @@ namespace SLC1_N
                         SetLabelText(lb_CH2_Status, "准备");
                         // The same sum as CH1: registers 6 to 9, each divided by 10 and rounded
                         // half to even.
-                        int ll28 = Convert.ToInt32((double)LL28CH2client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[9] / 10);
+                        int testSeconds = Convert.ToInt32((double)LL28CH2client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH2client.ArrRegister[9] / 10);
                         pb_CH2progressBar.Value = 0;
                         // Five bar steps per tick, so the bar fills in 2 * (sum + 1) ticks.
-                        pb_CH2progressBar.Maximum = (ll28 + 1) * 10;
+                        pb_CH2progressBar.Maximum = (testSeconds + 1) * 10;
                         if (LL28CH2client.ArrCoil[2] == true)
                         {
                             ch2workstation = 3;
@@ -569,8 +569,8 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int test = Convert.ToInt32(LL28CH2client.ArrRegister[34]);
-                        switch (test)
+                        int stage = Convert.ToInt32(LL28CH2client.ArrRegister[34]);
+                        switch (stage)
                         {
                             case 1:
                                 SetLabelText(lb_CH2_Status, "准备");
@@ -610,12 +610,12 @@ namespace SLC1_N
                         }
                         SetLabelText(lb_CH2_SmallLeak, SmallLeak);
 
-                        int ll281 = pb_CH2progressBar.Value + 5;
-                        pb_CH2progressBar.Value = ll281;
-                        if (ll281 >= pb_CH2progressBar.Maximum)
+                        int barValue = pb_CH2progressBar.Value + 5;
+                        pb_CH2progressBar.Value = barValue;
+                        if (barValue >= pb_CH2progressBar.Maximum)
                         {
-                            ll281 = pb_CH2progressBar.Maximum;
-                            pb_CH2progressBar.Value = ll281;
+                            barValue = pb_CH2progressBar.Maximum;
+                            pb_CH2progressBar.Value = barValue;
                         }
 
 
@@ -776,9 +776,9 @@ namespace SLC1_N
                         SetLabelText(lb_CH3_Status, "准备");
                         // The same sum of registers 6 to 9 divided by 10, which sets the bar's
                         // Maximum.
-                        int ll28 = Convert.ToInt32((double)LL28CH3client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[9] / 10);
+                        int testSeconds = Convert.ToInt32((double)LL28CH3client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH3client.ArrRegister[9] / 10);
                         pb_CH3progressBar.Value = 0;
-                        pb_CH3progressBar.Maximum = (ll28 + 1) * 10;
+                        pb_CH3progressBar.Maximum = (testSeconds + 1) * 10;
                         if (LL28CH3client.ArrCoil[2] == true)
                         {
                             ch3workstation = 3;
@@ -795,8 +795,8 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int test = Convert.ToInt32(LL28CH3client.ArrRegister[34]);
-                        switch (test)
+                        int stage = Convert.ToInt32(LL28CH3client.ArrRegister[34]);
+                        switch (stage)
                         {
                             case 1:
                                 SetLabelText(lb_CH3_Status, "准备");
@@ -837,12 +837,12 @@ namespace SLC1_N
                         }
                         SetLabelText(lb_CH3_SmallLeak, SmallLeak);
 
-                        int ll281 = pb_CH3progressBar.Value + 5;
-                        pb_CH3progressBar.Value = ll281;
-                        if (ll281 >= pb_CH3progressBar.Maximum)
+                        int barValue = pb_CH3progressBar.Value + 5;
+                        pb_CH3progressBar.Value = barValue;
+                        if (barValue >= pb_CH3progressBar.Maximum)
                         {
-                            ll281 = pb_CH3progressBar.Maximum;
-                            pb_CH3progressBar.Value = ll281;
+                            barValue = pb_CH3progressBar.Maximum;
+                            pb_CH3progressBar.Value = barValue;
                         }
 
 
@@ -1011,9 +1011,9 @@ namespace SLC1_N
                         SetLabelText(lb_CH4_Status, "准备");
                         // The same sum of registers 6 to 9 divided by 10, which sets the bar's
                         // Maximum.
-                        int ll28 = Convert.ToInt32((double)LL28CH4client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[9] / 10);
+                        int testSeconds = Convert.ToInt32((double)LL28CH4client.ArrRegister[6] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[7] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[8] / 10) + Convert.ToInt32((double)LL28CH4client.ArrRegister[9] / 10);
                         pb_CH4progressBar.Value = 0;
-                        pb_CH4progressBar.Maximum = (ll28 + 1) * 10;
+                        pb_CH4progressBar.Maximum = (testSeconds + 1) * 10;
                         if (LL28CH4client.ArrCoil[2] == true)
                         {
                             ch4workstation = 3;
@@ -1030,8 +1030,8 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int test = Convert.ToInt32(LL28CH4client.ArrRegister[34]);
-                        switch (test)
+                        int stage = Convert.ToInt32(LL28CH4client.ArrRegister[34]);
+                        switch (stage)
                         {
                             case 1:
                                 SetLabelText(lb_CH4_Status, "准备");
@@ -1072,12 +1072,12 @@ namespace SLC1_N
                         }
                         SetLabelText(lb_CH4_SmallLeak, SmallLeak);
 
-                        int ll281 = pb_CH4progressBar.Value + 5;
-                        pb_CH4progressBar.Value = ll281;
-                        if (ll281 >= pb_CH4progressBar.Maximum)
+                        int barValue = pb_CH4progressBar.Value + 5;
+                        pb_CH4progressBar.Value = barValue;
+                        if (barValue >= pb_CH4progressBar.Maximum)
                         {
-                            ll281 = pb_CH4progressBar.Maximum;
-                            pb_CH4progressBar.Value = ll281;
+                            barValue = pb_CH4progressBar.Maximum;
+                            pb_CH4progressBar.Value = barValue;
                         }
 
 
