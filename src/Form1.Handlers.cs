@@ -669,8 +669,7 @@ namespace SLC1_N
 
         private void timer_nowTime_Tick(object sender, EventArgs e)
         {
-            var time = DateTime.Now.ToString("HH:mm:ss");
-            lb_NowTime.Text = time;
+            lb_NowTime.Text = DateTime.Now.ToString("HH:mm:ss");
         }
 
         private string GetLocalIPv4()
@@ -752,7 +751,7 @@ namespace SLC1_N
             // On a pass, faildescribe is "1" rather than empty. On a fail, it is the caller's
             // error text, which can be null.
             info2.faildescribe = result ? "1" : error;
-            info2.outtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); ;
+            info2.outtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             var _strvalue2 = HttpPostWebService(info2, "AutoSubmitTestResults");
             Console.WriteLine("AutoSubmitTestResults 返回 result:" + _strvalue2);
             // The pass test matches the one in ruzhan. The measured values are uploaded only when
@@ -764,8 +763,7 @@ namespace SLC1_N
             {
                 rt.result = true;
                 rt.data = _strvalue2;
-                RtValue rt2 = UpdateItems(CH, code, result);
-                return rt2;
+                return UpdateItems(CH, code, result);
             }
             else
             {
@@ -797,47 +795,43 @@ namespace SLC1_N
                     tt = CH1TestTime;
                     upper = LL28CH1client.readFloat(21);
                     down = LL28CH1client.readFloat(23);
-                    var testvalue1 = LL28CH1client.readFloatF2(38);
+                    testvalue = LL28CH1client.readFloatF2(38);
                     // Values above 2000 are sent as "2000". For example, a reading of 2500.37 is
                     // uploaded as 2000, so the server never receives more than 2000.
-                    if (testvalue1.ToDouble() > 2000)
+                    if (testvalue.ToDouble() > 2000)
                     {
-                        testvalue1 = "2000";
+                        testvalue = "2000";
                     }
-                    testvalue = testvalue1;
                     break;
                 case 2:
                     tt = CH2TestTime;
                     upper = LL28CH2client.readFloat(21);
                     down = LL28CH2client.readFloat(23);
-                    var testvalue2 = LL28CH2client.readFloatF2(38);
-                    if (testvalue2.ToDouble() > 2000)
+                    testvalue = LL28CH2client.readFloatF2(38);
+                    if (testvalue.ToDouble() > 2000)
                     {
-                        testvalue2 = "2000";
+                        testvalue = "2000";
                     }
-                    testvalue = testvalue2;
                     break;
                 case 3:
                     tt = CH3TestTime;
                     upper = LL28CH3client.readFloat(21);
                     down = LL28CH3client.readFloat(23);
-                    var testvalue3 = LL28CH3client.readFloatF2(38);
-                    if (testvalue3.ToDouble() > 2000)
+                    testvalue = LL28CH3client.readFloatF2(38);
+                    if (testvalue.ToDouble() > 2000)
                     {
-                        testvalue3 = "2000";
+                        testvalue = "2000";
                     }
-                    testvalue = testvalue3;
                     break;
                 case 4:
                     tt = CH4TestTime;
                     upper = LL28CH4client.readFloat(21);
                     down = LL28CH4client.readFloat(23);
-                    var testvalue4 = LL28CH4client.readFloatF2(38);
-                    if (testvalue4.ToDouble() > 2000)
+                    testvalue = LL28CH4client.readFloatF2(38);
+                    if (testvalue.ToDouble() > 2000)
                     {
-                        testvalue4 = "2000";
+                        testvalue = "2000";
                     }
-                    testvalue = testvalue4;
                     break;
                 default:
                     // An unknown channel sends a default TestTime and empty limits and value, but
@@ -859,7 +853,7 @@ namespace SLC1_N
             // The window title is reported as the software version.
             _info.poftwareversion = this.Text;
             _info.plan = mes_plan;
-            _info.outtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); ;
+            _info.outtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             _info.exvalue.itemlist = new List<DataUp.ItemList>();
             //添加当前对象到列表
@@ -908,9 +902,7 @@ namespace SLC1_N
         /// </summary>
         public string HttpPostWebService(DataUp.SNVerification info, string method)
         {
-            string pResult = string.Empty;
-            string jsonPara = string.Empty;
-            jsonPara = JsonConvert.SerializeObject(info);
+            string jsonPara = JsonConvert.SerializeObject(info);
             try
             {
                 var url = "http://" + mes_urlip + ":" + mes_urlport + "/TestWebService.asmx";
@@ -928,16 +920,14 @@ namespace SLC1_N
             {
                 selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
-            return pResult;
+            return string.Empty;
         }
         /// <summary>
         /// Has the same contract as the SNVerification overload. Only the serialized type differs.
         /// </summary>
         public string HttpPostWebService(DataUp.SubmitTestResults info, string method)
         {
-            string pResult = string.Empty;
-            string jsonPara = string.Empty;
-            jsonPara = JsonConvert.SerializeObject(info);
+            string jsonPara = JsonConvert.SerializeObject(info);
             try
             {
                 var url = "http://" + mes_urlip + ":" + mes_urlport + "/TestWebService.asmx";
@@ -954,7 +944,7 @@ namespace SLC1_N
             {
                 selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
-            return pResult;
+            return string.Empty;
         }
         /// <summary>
         /// Has the same contract as the SNVerification overload. The payload here is the wrapper
@@ -962,9 +952,7 @@ namespace SLC1_N
         /// </summary>
         public string HttpPostWebService(SubmitTestItem info, string method)
         {
-            string pResult = string.Empty;
-            string jsonPara = string.Empty;
-            jsonPara = JsonConvert.SerializeObject(info);
+            string jsonPara = JsonConvert.SerializeObject(info);
             try
             {
                 var url = "http://" + mes_urlip + ":" + mes_urlport + "/TestWebService.asmx";
@@ -981,7 +969,7 @@ namespace SLC1_N
             {
                 selnoviaLog.Instance.MESDebug(method + " 调用异常: " + ex.Message);
             }
-            return pResult;
+            return string.Empty;
         }
         /// <summary>
         /// Rethrows after logging so that HttpPostWebService can turn the failure into an empty

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using Sunny.UI;
-using static SLC1_N.Form1;
 
 
 namespace SLC1_N
@@ -313,7 +312,7 @@ namespace SLC1_N
                         // Register 34 gives the current test stage, shown as prepare, fill,
                         // settle, test or exhaust for values 1 to 5. Any other value leaves the
                         // last stage text on screen.
-                        int stage = Convert.ToInt32(LL28CH1client.ArrRegister[34]);
+                        int stage = LL28CH1client.ArrRegister[34];
                         switch (stage)
                         {
                             case 1:
@@ -336,9 +335,9 @@ namespace SLC1_N
                         }
                         // The pressure and leak unit codes are read on every tick, so a unit
                         // change on the tester shows up during the test.
-                        int pressureunit = Convert.ToInt32(LL28CH1client.ArrRegister[27]);
+                        int pressureunit = LL28CH1client.ArrRegister[27];
                         SetPUnit(1, pressureunit);
-                        int leakunit = Convert.ToInt32(LL28CH1client.ArrRegister[28]);
+                        int leakunit = LL28CH1client.ArrRegister[28];
                         SetLUnit(1, leakunit);
                         // The numbers passed to readFloatF2 are register addresses: 48 current
                         // pressure, 57 test pressure, 35 large leak, 38 small leak. Case 4 reads
@@ -375,7 +374,7 @@ namespace SLC1_N
                         // result: 1 is OK and 2 is NG.
                         if (LL28CH1client.ArrCoil[2] != true)
                         {
-                            int OUTResult = Convert.ToInt32(LL28CH1client.ArrRegister[41]);
+                            int OUTResult = LL28CH1client.ArrRegister[41];
                             string ok = "";
                             if (OUTResult == 1)
                             {
@@ -430,7 +429,7 @@ namespace SLC1_N
                         // The result is read again from register 41 here rather than carried over
                         // from state 3. A value other than 1 or 2 adds nothing to the counters and
                         // leaves passNG false.
-                        int OUTResult = Convert.ToInt32(LL28CH1client.ArrRegister[41]);
+                        int OUTResult = LL28CH1client.ArrRegister[41];
                         bool passNG = false;
                         if (OUTResult == 1)
                         {
@@ -569,7 +568,7 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int stage = Convert.ToInt32(LL28CH2client.ArrRegister[34]);
+                        int stage = LL28CH2client.ArrRegister[34];
                         switch (stage)
                         {
                             case 1:
@@ -590,9 +589,9 @@ namespace SLC1_N
                             default:
                                 break;
                         }
-                        int pressureunit = Convert.ToInt32(LL28CH2client.ArrRegister[27]);
+                        int pressureunit = LL28CH2client.ArrRegister[27];
                         SetPUnit(2, pressureunit);
-                        int leakunit = Convert.ToInt32(LL28CH2client.ArrRegister[28]);
+                        int leakunit = LL28CH2client.ArrRegister[28];
                         SetLUnit(2, leakunit);
                         string nowPressure = LL28CH2client.readFloatF2(48);
                         SetLabelText(lb_CH2nowPressure, nowPressure);
@@ -623,7 +622,7 @@ namespace SLC1_N
                         // any other value returns to standby.
                         if (LL28CH2client.ArrCoil[2] != true)
                         {
-                            int OUTResult = Convert.ToInt32(LL28CH2client.ArrRegister[41]);
+                            int OUTResult = LL28CH2client.ArrRegister[41];
                             string ok = "";
                             if (OUTResult == 1)
                             {
@@ -672,7 +671,7 @@ namespace SLC1_N
                         SetLabelText(lb_CH2_SmallLeak, SmallLeak);
                         // The result is read again here. Only 1 or 2 updates the OK or NG
                         // counters.
-                        int OUTResult = Convert.ToInt32(LL28CH2client.ArrRegister[41]);
+                        int OUTResult = LL28CH2client.ArrRegister[41];
                         bool passNG = false;
                         if (OUTResult == 1)
                         {
@@ -795,7 +794,7 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int stage = Convert.ToInt32(LL28CH3client.ArrRegister[34]);
+                        int stage = LL28CH3client.ArrRegister[34];
                         switch (stage)
                         {
                             case 1:
@@ -816,9 +815,9 @@ namespace SLC1_N
                             default:
                                 break;
                         }
-                        int pressureunit = Convert.ToInt32(LL28CH3client.ArrRegister[27]);
+                        int pressureunit = LL28CH3client.ArrRegister[27];
                         SetPUnit(3, pressureunit);
-                        int leakunit = Convert.ToInt32(LL28CH3client.ArrRegister[28]);
+                        int leakunit = LL28CH3client.ArrRegister[28];
                         SetLUnit(3, leakunit);
                         string nowPressure = LL28CH3client.readFloatF2(48);
                         SetLabelText(lb_CH3nowPressure, nowPressure);
@@ -850,7 +849,7 @@ namespace SLC1_N
                         // any other value returns to standby.
                         if (LL28CH3client.ArrCoil[2] != true)
                         {
-                            int OUTResult = Convert.ToInt32(LL28CH3client.ArrRegister[41]);
+                            int OUTResult = LL28CH3client.ArrRegister[41];
                             string ok = "";
                             if (OUTResult == 1)
                             {
@@ -898,7 +897,7 @@ namespace SLC1_N
                         }
                         SetLabelText(lb_CH3_SmallLeak, SmallLeak);
                         // The result is read again here. Only 1 or 2 updates the counters.
-                        int OUTResult = Convert.ToInt32(LL28CH3client.ArrRegister[41]);
+                        int OUTResult = LL28CH3client.ArrRegister[41];
                         bool passNG = false;
                         if (OUTResult == 1)
                         {
@@ -1030,7 +1029,7 @@ namespace SLC1_N
 
                 case 3:
                     {
-                        int stage = Convert.ToInt32(LL28CH4client.ArrRegister[34]);
+                        int stage = LL28CH4client.ArrRegister[34];
                         switch (stage)
                         {
                             case 1:
@@ -1051,9 +1050,9 @@ namespace SLC1_N
                             default:
                                 break;
                         }
-                        int pressureunit = Convert.ToInt32(LL28CH4client.ArrRegister[27]);
+                        int pressureunit = LL28CH4client.ArrRegister[27];
                         SetPUnit(4, pressureunit);
-                        int leakunit = Convert.ToInt32(LL28CH4client.ArrRegister[28]);
+                        int leakunit = LL28CH4client.ArrRegister[28];
                         SetLUnit(4, leakunit);
                         string nowPressure = LL28CH4client.readFloatF2(48);
                         SetLabelText(lb_CH4nowPressure, nowPressure);
@@ -1085,7 +1084,7 @@ namespace SLC1_N
                         // any other value returns to standby.
                         if (LL28CH4client.ArrCoil[2] != true)
                         {
-                            int OUTResult = Convert.ToInt32(LL28CH4client.ArrRegister[41]);
+                            int OUTResult = LL28CH4client.ArrRegister[41];
                             string ok = "";
                             if (OUTResult == 1)
                             {
@@ -1133,7 +1132,7 @@ namespace SLC1_N
                         }
                         SetLabelText(lb_CH4_SmallLeak, SmallLeak);
                         // The result is read again here. Only 1 or 2 updates the counters.
-                        int OUTResult = Convert.ToInt32(LL28CH4client.ArrRegister[41]);
+                        int OUTResult = LL28CH4client.ArrRegister[41];
                         bool passNG = false;
                         if (OUTResult == 1)
                         {
